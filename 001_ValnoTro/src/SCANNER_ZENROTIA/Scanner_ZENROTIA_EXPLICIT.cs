@@ -114,6 +114,8 @@ namespace SCANNER_ZENROTIA
             ss_busy = 5,
             [Description("System")]
             ss_system= 6,
+            [Description("Error")]
+            ss_error = 7,
         }
         public struct torvariaDevices 
         {

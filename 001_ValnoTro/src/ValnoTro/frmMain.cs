@@ -396,6 +396,7 @@ namespace ValnoTro
                     SetScannerDescription("initialization successful.");
                     m_bScannerInitialize = true;
                     SetScannerDescription("Scanner Connecting..");
+                    Tmr_ScannerConnTimeout.Start();
                 }
                 else
                 {
