@@ -168,9 +168,10 @@ EXPORT int WritePrivateProfileString(const char *section, const char *key, const
 
 /* ---- user32: messages, handed to Mono's own Windows Forms queue ---- */
 
+/* Found in the caller's application domain, where its Windows Forms lives. */
 static MonoMethod *winforms_method(const char *klass, const char *name, int argc)
 {
-    mono_thread_attach(mono_get_root_domain());
+    if (!mono_domain_get()) mono_thread_attach(mono_get_root_domain());
     MonoImage *image = mono_image_loaded("System.Windows.Forms");
     MonoClass *cls = image ? mono_class_from_name(image, "System.Windows.Forms", klass) : NULL;
     return cls ? mono_class_get_method_from_name(cls, name, argc) : NULL;
