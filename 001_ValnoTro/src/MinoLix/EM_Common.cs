@@ -177,7 +177,7 @@ namespace MinoLix
                 ProcessStartInfo si = new ProcessStartInfo();
 
                 si.WorkingDirectory = strFilePath;
-                si.FileName = "\"" + strFileName + "\"";
+                si.FileName = strParaExecFileFullPath;
                 si.Arguments = "\"" + strParaParameter + "\"";
 
                 Process proc = Process.Start(si);
@@ -204,7 +204,7 @@ namespace MinoLix
                 ProcessStartInfo si = new ProcessStartInfo();
 
                 si.WorkingDirectory = strFilePath;
-                si.FileName = "\"" + strFileName + "\"";
+                si.FileName = strParaExecFileFullPath;
 
                 if (lstParaParameter != null)
                 {
@@ -446,7 +446,7 @@ namespace MinoLix
             try
             {
                 int nRet = EM_API.InitiateSystemShutdown(@"\\127.0.0.1", strParaMessage, nParaTimeOut, bParaForceAppsClosed, bParaReboot);
-                if (nRet == 0)
+                if (nRet != 0)
                 {
                     RetBool = true;
                 }

@@ -33,6 +33,14 @@ namespace ValnoTro.Tests
             return false;
         }
 
+        /// <summary>Runs an action on another thread while this one processes its window messages.</summary>
+        public static void FromWorker(Action action)
+        {
+            Thread worker = new Thread(() => action());
+            worker.Start();
+            Assert.True(PumpUntil(() => !worker.IsAlive, 10000));
+        }
+
         public static T Field<T>(object target, string name)
         {
             return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);

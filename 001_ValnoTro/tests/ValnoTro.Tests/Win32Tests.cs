@@ -37,5 +37,38 @@ namespace ValnoTro.Tests
                 Assert.True(worker.Join(1000) && posted);
             }
         }
+
+        [Fact]
+        public void IniValuesAreReadAndWrittenWithDefaultsForAMissingFileOrKey()
+        {
+            using (DataFolder data = new DataFolder())
+            {
+                string ini = "VSP\\Settings.INI";
+                Assert.Equal("5", EM_Common.GetIniValue("SCANNER", "TIMEOUT", "5", ini));
+                EM_Common.SetIniValue("SCANNER", "TIMEOUT", "30", ini);
+                EM_Common.SetIniValue("SCANNER", "NAME", "Plate", ini);
+                EM_Common.SetIniValue("Log", "Level", "2", ini);
+                EM_Common.SetIniValue("SCANNER", "TIMEOUT", "40", ini);
+                Assert.Equal("40", EM_Common.GetIniValue("scanner", "timeout", "5", ini));
+                Assert.Equal("Plate", EM_Common.GetIniValue("SCANNER", "NAME", "", ini));
+                Assert.Equal("2", EM_Common.GetIniValue("Log", "Level", "0", ini));
+                Assert.Equal("none", EM_Common.GetIniValue("Log", "Missing", "none", ini));
+                Assert.Equal("[SCANNER]\nTIMEOUT=40\nNAME=Plate\n[Log]\nLevel=2\n", File.ReadAllText(Path.Combine(data.Root, "VSP", "Settings.INI")));
+            }
+        }
+
+        [Fact]
+        public void LoadConfigurationFallsBackToItsDefaultsForMissingOrBadValues()
+        {
+            using (DataFolder data = new DataFolder())
+            {
+                File.WriteAllText(Path.Combine(data.Root, "VSP", "Twain.INI"), "[Log]\nLevel=high\n[SCANNER]\nTIMEOUT=25\n");
+                new frmMain().Dispose();
+                gMain.LoadConfiguration();
+                Assert.Equal(gMain.EMLOG_LEVEL.CRI, gMain.ProgramInfo.LogLevel);
+                Assert.Equal(gMain.TWAIN_ACQUIRE_WINDOW_TYPE.WINDOW_KEEP, gMain.ProgramInfo.Twain_AcquireType);
+                Assert.Equal(25, gMain.ProgramInfo.ScannerTimeout);
+            }
+        }
     }
 }
