@@ -124,7 +124,7 @@ namespace ValnoTro.Tests
         {
             // Late log lines of a closing panel go to the temporary folder, not the checkout.
             Environment.CurrentDirectory = Path.GetTempPath();
-            if (Environment.GetEnvironmentVariable("KEEPDBG") == null) Directory.Delete(Root, true);
+            Directory.Delete(Root, true);
         }
     }
 

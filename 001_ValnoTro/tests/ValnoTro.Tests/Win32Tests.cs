@@ -43,7 +43,8 @@ namespace ValnoTro.Tests
         {
             using (DataFolder data = new DataFolder())
             {
-                string ini = "VSP\\Settings.INI";
+                string ini = "VSP\\Twain.INI";
+                File.Delete(Path.Combine(data.Root, "VSP", "Twain.INI"));
                 Assert.Equal("5", EM_Common.GetIniValue("SCANNER", "TIMEOUT", "5", ini));
                 EM_Common.SetIniValue("SCANNER", "TIMEOUT", "30", ini);
                 EM_Common.SetIniValue("SCANNER", "NAME", "Plate", ini);
@@ -53,7 +54,7 @@ namespace ValnoTro.Tests
                 Assert.Equal("Plate", EM_Common.GetIniValue("SCANNER", "NAME", "", ini));
                 Assert.Equal("2", EM_Common.GetIniValue("Log", "Level", "0", ini));
                 Assert.Equal("none", EM_Common.GetIniValue("Log", "Missing", "none", ini));
-                Assert.Equal("[SCANNER]\nTIMEOUT=40\nNAME=Plate\n[Log]\nLevel=2\n", File.ReadAllText(Path.Combine(data.Root, "VSP", "Settings.INI")));
+                Assert.Equal("[SCANNER]\nTIMEOUT=40\nNAME=Plate\n[Log]\nLevel=2\n", File.ReadAllText(Path.Combine(data.Root, "VSP", "Twain.INI")));
             }
         }
 
