@@ -58,7 +58,7 @@ namespace ValnoTro.Tests
         {
             using (Form form = new Form())
             {
-                Label label = new Label();
+                Panel label = new Panel();
                 form.Controls.Add(label);
                 form.Show();
                 Ui.FromWorker(() =>
@@ -66,10 +66,10 @@ namespace ValnoTro.Tests
                     EM_Control.SetText(label, "text");
                     EM_Control.SetTag(label, 7);
                     EM_Control.SetEnable(label, false);
-                    EM_Control.SetVisible(label, false);
                     EM_Control.SetBackColor(label, Color.Red);
                     EM_Control.SetWidth(label, 123);
                     EM_Control.SetHeight(label, 45);
+                    EM_Control.SetVisible(label, false);
                 });
                 Assert.Equal(new object[] { "text", 7, false, false, Color.Red, new Size(123, 45) }, new object[] { label.Text, label.Tag, label.Enabled, label.Visible, label.BackColor, label.Size });
             }
