@@ -79,9 +79,10 @@ static std::vector<fs::path> plates()
     return found;
 }
 
-static bool read_pgm(const fs::path &path, std::vector<uint16_t> &pixels, int &width, int &height)
+/* Reads a binary PGM header, leaving the stream at the first sample; true when the file also
+ * holds all width*height samples of bytes each. */
+static bool read_pgm_header(std::ifstream &in, const fs::path &path, int &width, int &height, int &bytes)
 {
-    std::ifstream in(path, std::ios::binary);
     std::string magic;
     long values[3];
     in >> magic;
@@ -93,7 +94,16 @@ static bool read_pgm(const fs::path &path, std::vector<uint16_t> &pixels, int &w
     in.get();
     width = (int)values[0];
     height = (int)values[1];
-    int bytes = values[2] > 255 ? 2 : 1;
+    bytes = values[2] > 255 ? 2 : 1;
+    std::error_code ec;
+    return (uintmax_t)in.tellg() + (uintmax_t)width * height * bytes <= fs::file_size(path, ec);
+}
+
+static bool read_pgm(const fs::path &path, std::vector<uint16_t> &pixels, int &width, int &height)
+{
+    std::ifstream in(path, std::ios::binary);
+    int bytes;
+    if (!read_pgm_header(in, path, width, height, bytes)) return false;
     std::vector<unsigned char> raw((size_t)width * height * bytes);
     if (!in.read((char *)raw.data(), (std::streamsize)raw.size())) return false;
     pixels.resize((size_t)width * height);
@@ -128,7 +138,7 @@ static void send_image(const fs::path &path, bool scanned)
         pause_ms(20);
     }
     g_resolution = plate_mode(path);
-    MIVEREL_IMAGE image{0, plate_size(width, height), plate_mode(path), width, height, pixels.data()};
+    MIVEREL_IMAGE image{0, plate_size(width, height), (uint8_t)g_resolution.load(), width, height, pixels.data()};
     if (!g_stop && g_cb.image_rcv_done_event) g_cb.image_rcv_done_event(&image);
     report(ss_ready);
 }
@@ -145,18 +155,21 @@ static double ole_date(const fs::path &path)
 static void send_list(bool with_names)
 {
     report(ss_transfer);
-    g_list = plates();
-    std::sort(g_list.begin(), g_list.end(), [](const fs::path &a, const fs::path &b) { return ole_date(a) < ole_date(b); });
-    if (g_list.size() > MAX_IMAGE_SIZE) g_list.erase(g_list.begin(), g_list.end() - MAX_IMAGE_SIZE);
+    std::vector<std::pair<double, fs::path>> dated;  // oldest first
+    for (auto &path : plates()) dated.emplace_back(ole_date(path), path);
+    std::sort(dated.begin(), dated.end());
+    if (dated.size() > MAX_IMAGE_SIZE) dated.erase(dated.begin(), dated.end() - MAX_IMAGE_SIZE);
     static IMAGE_LIST list;
     std::memset(&list, 0, sizeof list);
     std::memset(list.ip_size, -1, sizeof list.ip_size);
-    list.cur_image_num = (uint32_t)g_list.size();
-    for (size_t i = 0; i < g_list.size(); i++) {
-        std::vector<uint16_t> pixels;
-        int width = 0, height = 0;
-        if (read_pgm(g_list[i], pixels, width, height)) list.ip_size[i] = plate_size(width, height);
-        list.image_date[i] = ole_date(g_list[i]);
+    list.cur_image_num = (uint32_t)dated.size();
+    g_list.clear();
+    for (size_t i = 0; i < dated.size(); i++) {
+        g_list.push_back(dated[i].second);
+        std::ifstream in(g_list[i], std::ios::binary);
+        int width = 0, height = 0, bytes;
+        if (read_pgm_header(in, g_list[i], width, height, bytes)) list.ip_size[i] = plate_size(width, height);
+        list.image_date[i] = dated[i].first;
         list.image_mode[i] = plate_mode(g_list[i]);
         list.name_index[i] = (uint32_t)i;
         std::snprintf(list.name[i].name, MAX_NAME_SIZE, "%s", g_list[i].stem().c_str());
