@@ -172,7 +172,6 @@ namespace MinoLix
 
             try
             {
-                string strFileName = System.IO.Path.GetFileName(strParaExecFileFullPath);
                 string strFilePath = System.IO.Path.GetDirectoryName(strParaExecFileFullPath);
                 ProcessStartInfo si = new ProcessStartInfo();
 
@@ -199,7 +198,6 @@ namespace MinoLix
 
             try
             {
-                string strFileName = System.IO.Path.GetFileName(strParaExecFileFullPath);
                 string strFilePath = System.IO.Path.GetDirectoryName(strParaExecFileFullPath);
                 ProcessStartInfo si = new ProcessStartInfo();
 
