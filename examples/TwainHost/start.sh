@@ -6,7 +6,10 @@
 set -e
 host="$(cd "$(dirname "$0")" && pwd)/bin/Debug/net48/TwainHost.exe"
 run="${VALNOTRO_RUN:-$PWD/valnotro-run}"
-mkdir -p "$run/\\VSP" "$run/VSP" "$run/plates" "$run/scans"
+mkdir -p "$run/VSP" "$run/plates" "$run/scans"
+# The panel makes "\VSP" (CommonDocuments\VSP, CommonDocuments being empty under Mono) its current
+# folder: a link to the run folder itself keeps the current folder, and the relative log path, here.
+[ -L "$run/\\VSP" ] || ln -s . "$run/\\VSP"
 [ -f "$run/VSP/Twain.INI" ] || printf '[Log]\nLevel=3\n[BASIC]\nACQUIRE TYPE=1\n[SCANNER]\nTIMEOUT=10\n' > "$run/VSP/Twain.INI"
 export VSP_SCANNER_FOLDER="${VSP_SCANNER_FOLDER:-$run/plates}"
 cd "$run"

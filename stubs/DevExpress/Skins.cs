@@ -82,10 +82,25 @@ namespace DevExpress.Skins
     {
         public const string SkinButton = "Button";
 
-        /// <summary>The active skin of that look and feel; an empty skin where none is registered.</summary>
+        /// <summary>
+        /// The default skin, active while no registered skin is: as DevExpress's own default skin,
+        /// it has a Button element, here with a blank placeholder image.
+        /// </summary>
+        private static readonly Skin DefaultSkin = NewDefaultSkin();
+
+        /// <summary>The active skin of that look and feel; the default skin where none is registered.</summary>
         public static Skin GetSkin(UserLookAndFeel lookAndFeel)
         {
-            return lookAndFeel.SkinName != null && SkinManager.Default.Skins.TryGetValue(lookAndFeel.SkinName, out Skin skin) ? skin : new Skin();
+            return lookAndFeel.SkinName != null && SkinManager.Default.Skins.TryGetValue(lookAndFeel.SkinName, out Skin skin) ? skin : DefaultSkin;
+        }
+
+        private static Skin NewDefaultSkin()
+        {
+            Skin skin = new Skin();
+            SkinElement button = new SkinElement();
+            button.Image.Image = new Bitmap(16, 48);
+            skin.Elements[SkinButton] = button;
+            return skin;
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using DevExpress.LookAndFeel;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGauges.Win.Gauges.State;
 using DevExpress.XtraGrid;
@@ -82,8 +83,8 @@ namespace ValnoTro.Tests
                 Assert.True(host.Control<SimpleButton>("Btn_Setting").Enabled);
 
                 Directory.Delete(data.Plates, true);
-                Assert.True(host.PumpUntil(() => !host.Control<SimpleButton>("Btn_ScanList").Enabled && lamp.StateIndex == 1));
-                Assert.Contains("Scanner disconnected.(waiting)", data.Log());
+                // The scanner's thread logs the disconnect after it has posted the message that turns the buttons off.
+                Assert.True(host.PumpUntil(() => !host.Control<SimpleButton>("Btn_ScanList").Enabled && lamp.StateIndex == 1 && data.Log().Contains("Scanner disconnected.(waiting)")));
 
                 Directory.CreateDirectory(data.Plates);
                 Assert.True(host.WaitReady());
@@ -236,19 +237,25 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
-        public void V8_TheDailyLogKeepsOnlyTheConfiguredLevels()
+        public void V8_OneDailyLogFromTheFirstSettingsOnKeepsOnlyTheConfiguredLevels()
         {
             using (DataFolder data = new DataFolder(level: 1))
             {
-                gMain.LoadConfiguration();
-                gMain.WriteLog("Test", "V8", "major message", gMain.EMLOG_LEVEL.MAJ);
-                gMain.WriteLog("Test", "V8", "common message", gMain.EMLOG_LEVEL.COM);
-                gMain.WriteLog("Test", "V8", new InvalidOperationException("critical failure"));
+                // A first start: the data source reads its settings while DevExpress's default skin is active.
+                UserLookAndFeel.Default.SetSkinStyle("DevExpress Style");
+                using (TestHost host = new TestHost())
+                {
+                    Assert.True(host.PumpUntil(() => host.Form != null && host.Form.Visible));
+                    gMain.WriteLog("Test", "V8", "major message", gMain.EMLOG_LEVEL.MAJ);
+                    gMain.WriteLog("Test", "V8", "common message", gMain.EMLOG_LEVEL.COM);
+                    gMain.WriteLog("Test", "V8", new InvalidOperationException("critical failure"));
 
-                string log = File.ReadAllText(Path.Combine(data.Root, "VSP", "Log\\" + DateTime.Now.ToString("yyyyMMdd") + "\\Twain.txt"));
-                Assert.Contains("(Test - V8) major message", log);
-                Assert.Contains("InvalidOperationException = critical failure", log);
-                Assert.DoesNotContain("common message", log);
+                    string log = data.Log();
+                    Assert.DoesNotContain("NullReferenceException", log);
+                    Assert.Contains("(Test - V8) major message", log);
+                    Assert.Contains("InvalidOperationException = critical failure", log);
+                    Assert.DoesNotContain("common message", log);
+                }
             }
         }
     }

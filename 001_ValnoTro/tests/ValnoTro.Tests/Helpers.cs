@@ -77,8 +77,8 @@ namespace ValnoTro.Tests
 
     /// <summary>
     /// The data folder the installer would make ("\VSP", VSP/Twain.INI), as the start command
-    /// prepares it, with the scanner's plate folder; the working folder while it lives. Tests
-    /// begin behind the LEADTOOLS expiry check.
+    /// prepares it ("\VSP" a link to the folder itself), with the scanner's plate folder; the
+    /// working folder while it lives. Tests begin behind the LEADTOOLS expiry check.
     /// </summary>
     internal sealed class DataFolder : IDisposable
     {
@@ -89,8 +89,8 @@ namespace ValnoTro.Tests
         {
             RasterSupport.KernelExpired = false;
             Plates = Path.Combine(Root, "plates");
-            Directory.CreateDirectory(Path.Combine(Root, "\\VSP"));
             Directory.CreateDirectory(Path.Combine(Root, "VSP"));
+            symlink(".", Path.Combine(Root, "\\VSP"));
             if (plates)
             {
                 Directory.CreateDirectory(Plates);
@@ -114,11 +114,14 @@ namespace ValnoTro.Tests
             return plate;
         }
 
-        /// <summary>Everything the daily logs hold, wherever the working folder was.</summary>
+        /// <summary>What today's daily log holds, at the path the README names.</summary>
         public string Log()
         {
-            return string.Concat(Directory.GetFiles(Root, "*Twain.txt", SearchOption.AllDirectories).Select(File.ReadAllText));
+            return File.ReadAllText(Path.Combine(Root, "VSP", "Log\\" + DateTime.Now.ToString("yyyyMMdd") + "\\Twain.txt"));
         }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int symlink(string target, string path);
 
         public void Dispose()
         {
