@@ -91,7 +91,7 @@ namespace TORVARIA
                 }
                 else
                 {
-                    using (var br = new BinaryReader(File.Open(filename, FileMode.Open)))
+                    using (var br = new BinaryReader(File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
                     {
                         for (int i = 0; i < width * height; i++)
                         {
@@ -113,15 +113,16 @@ namespace TORVARIA
             var width = int.Parse(imageWidthTextBox.Text);
             var height = int.Parse(imageHeightTextBox.Text);
 
-            // Buffers are allocated only on the first load. Every later image reuses them, so they
-            // keep the size that was entered at that time.
-            if (image == null)
+            // Each image is read into buffers of the size entered now. They replace the shown ones
+            // only when the whole file was read; a file that can't be read throws.
+            var newImage = new ushort[width * height];
+            if (!ReadImage(newImage, 0, filename))
             {
-                image = new ushort[width * height];
-                byteImage = new byte[width * height];
+                throw new IOException(string.Format("{0} can't be read as a {1} x {2} image.", filename, width, height));
             }
 
-            ReadImage(image, 0, filename);                        
+            image = newImage;
+            byteImage = new byte[width * height];
             UpdateWindowing();
         }
 
@@ -200,7 +201,11 @@ namespace TORVARIA
                 var output = new ushort[width * height];
                 var filename = GetImagePath(areaname.ToString());
 
-                ReadImage(output, 0, filename);
+                if (!ReadImage(output, 0, filename))
+                {
+                    MessageBox.Show("Invalid File Format : " + filename);
+                    continue;
+                }
                 var area = areaList[areaname.ToString()];                        
 
                 var countArray = new int[width];
@@ -322,6 +327,10 @@ namespace TORVARIA
 
         private void imageFileListBox_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            if (imageFileListBox.SelectedItem == null)
+            {
+                return;
+            }
             var filename = imageFileListBox.SelectedItem.ToString();
             var filePath = GetImagePath(filename);
 
@@ -332,6 +341,7 @@ namespace TORVARIA
             catch
             {
                 MessageBox.Show("Invalid File Format");
+                return;
             }
             currentImageFileName = filename;
             tempRect.Visibility = Visibility.Collapsed;
@@ -433,13 +443,21 @@ namespace TORVARIA
                         }
                     }
                 }
-                UpdateWindowing(minvalue, maxvalue);
+                // A plain click leaves the region empty and the window as it was.
+                if (minvalue <= maxvalue)
+                {
+                    UpdateWindowing(minvalue, maxvalue);
+                }
                 tempRect.Visibility = Visibility.Collapsed;
             }
         }
 
         private void calImageFileListBox_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            if (calImageFileListBox.SelectedItem == null)
+            {
+                return;
+            }
             var selectedImage = calImageFileListBox.SelectedItem.ToString();
             var area = areaList[selectedImage];
 
@@ -449,7 +467,15 @@ namespace TORVARIA
             tempRect.Visibility = Visibility.Visible;
             tempRect.Stroke = Brushes.Yellow;
 
-            ChangeImage(GetImagePath(selectedImage));
+            try
+            {
+                ChangeImage(GetImagePath(selectedImage));
+            }
+            catch
+            {
+                MessageBox.Show("Invalid File Format");
+                return;
+            }
             
             currentImageFileName = selectedImage;
         }
@@ -546,7 +572,11 @@ namespace TORVARIA
             {                
                 var filename = areaname.ToString();
                 var filePath = GetImagePath(filename);
-                ReadImage(images, offset, filePath);
+                if (!ReadImage(images, offset, filePath))
+                {
+                    MessageBox.Show("Invalid File Format : " + filePath);
+                    return;
+                }
 
                 var rect = areaList[filename];
 

@@ -39,7 +39,7 @@ namespace MinoLix
             byte[] bbTrn = null;
 
             /// AESEncrypter.
-            ICryptoTransform useEnCryptor = _rManaged.CreateEncryptor();
+            using ICryptoTransform useEnCryptor = _rManaged.CreateEncryptor();
 
             try
             {
@@ -73,7 +73,7 @@ namespace MinoLix
             byte[] bbEncT = null;
 
             /// AESEncrypter.
-            ICryptoTransform useDeCryptor = _rManaged.CreateDecryptor();
+            using ICryptoTransform useDeCryptor = _rManaged.CreateDecryptor();
 
             try
             {

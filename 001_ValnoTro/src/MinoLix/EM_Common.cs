@@ -127,12 +127,14 @@ namespace MinoLix
                 p.StandardInput.Write(strParaParameter + System.Environment.NewLine);
                 p.StandardInput.Close();
 
+                // The error stream is drained alongside, so a full error pipe cannot stop the output.
+                System.Threading.Tasks.Task<string> taskError = p.StandardError.ReadToEndAsync();
                 strParaRet = p.StandardOutput.ReadToEnd();
                 int nBegin = strParaRet.IndexOf(strParaParameter) + strParaParameter.Length + 2;
                 strRet = strParaRet.Substring(nBegin, strParaRet.LastIndexOf(System.Environment.NewLine) - nBegin);
                 if (string.IsNullOrEmpty(strRet))
                 {
-                    strParaRet = p.StandardError.ReadToEnd();
+                    strParaRet = taskError.Result;
                 }
                 else
                 {
@@ -180,6 +182,7 @@ namespace MinoLix
                 si.Arguments = "\"" + strParaParameter + "\"";
 
                 Process proc = Process.Start(si);
+                proc?.Dispose();
                 RetBool = true;
             }
             catch (Exception ex)
@@ -216,6 +219,7 @@ namespace MinoLix
                 }
 
                 Process proc = Process.Start(si);
+                proc?.Dispose();
                 RetBool = true;
             }
             catch (Exception ex)
@@ -286,7 +290,7 @@ namespace MinoLix
         public static string MD5HashFunc(string str)
         {
             StringBuilder sb = new StringBuilder();
-            byte[] encbytes = ASCIIEncoding.ASCII.GetBytes(str);
+            byte[] encbytes = Encoding.UTF8.GetBytes(str);
             byte[] hash = new MD5CryptoServiceProvider().ComputeHash(encbytes);
             for (int i = 0; i < hash.Length; i++)
             {
@@ -350,7 +354,8 @@ namespace MinoLix
                     option = new PingOptions();
                     option.DontFragment = true;
 
-                    PingReply pResult = pingSender.Send(addr, nParaTimeOut * 1000);
+                    PingReply pResult = pingSender.Send(addr, nParaTimeOut * 1000, new byte[32], option);
+                    pingSender.Dispose();
 
                     if (pResult.Status == IPStatus.Success)
                     {
@@ -544,7 +549,7 @@ namespace MinoLix
             byte[] bbRet = null;
             try
             {
-                using (System.IO.FileStream streams = new System.IO.FileStream(strParaFilePath, System.IO.FileMode.Open))
+                using (System.IO.FileStream streams = new System.IO.FileStream(strParaFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
                     bbRet = new byte[streams.Length];
                     streams.Read(bbRet, 0, bbRet.Length);
@@ -569,13 +574,16 @@ namespace MinoLix
             switch (Unit)
             {
                 case FILE_SIZE_UNIT.SIZE_UNIT_KILO:
-                    strRet = string.Format("{0:##.##}", dbSize / 1024);
+                    strRet = string.Format("{0:0.##}", dbSize / 1024);
                     break;
                 case FILE_SIZE_UNIT.SIZE_UNIT_MEGA:
-                    strRet = string.Format("{0:##.##}", dbSize / (1024 * 1024));
+                    strRet = string.Format("{0:0.##}", dbSize / (1024 * 1024));
                     break;
                 case FILE_SIZE_UNIT.SIZE_UNIT_GIGA:
-                    strRet = string.Format("{0:##.##}", dbSize / (1024 * 1024 * 1024));
+                    strRet = string.Format("{0:0.##}", dbSize / (1024 * 1024 * 1024));
+                    break;
+                case FILE_SIZE_UNIT.SIZE_UNIT_TERA:
+                    strRet = string.Format("{0:0.##}", dbSize / (1024L * 1024 * 1024 * 1024));
                     break;
                 default:
                     strRet = dbSize.ToString();

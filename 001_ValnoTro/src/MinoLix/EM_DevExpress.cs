@@ -193,6 +193,7 @@ namespace MinoLix
 
             parapCol.AppearanceHeader.Options.UseTextOptions = true;
             parapCol.AppearanceHeader.TextOptions.HAlignment = praraHAlignment;
+            parapCol.OptionsFilter.AutoFilterCondition = autoFilterCondition;
         }
 
         // 필터 된 쿼리 문 리턴
@@ -209,8 +210,9 @@ namespace MinoLix
 
             foreach (ViewColumnFilterInfo item in vwPara.ActiveFilter)
             {
-                // Filters whose value is empty are skipped and add no condition.
-                if (!string.IsNullOrEmpty(item.Filter.Value.ToString()))
+                // Filters whose value is empty or null (a checked list or custom criteria) are
+                // skipped and add no condition.
+                if (!string.IsNullOrEmpty(item.Filter.Value?.ToString()))
                 {
                     //date 타입인지 vs 아닌지 나누기
                     bool bDateType = false;
@@ -316,6 +318,7 @@ namespace MinoLix
             {
                 // Column filters are cleared before the new data is bound, so old filters are not
                 // applied to the new table.
+                vw.ActiveFilter.BeginUpdate();
                 vw.ClearColumnsFilter();
                 grc.DataSource = dtPara;
                 vw.ActiveFilter.EndUpdate();

@@ -10,7 +10,7 @@ namespace MinoLix
 
         public static string ToDescription(this Enum value)
         {
-            var attribute = value.GetType().GetField(value.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false).SingleOrDefault() as DescriptionAttribute;
+            var attribute = value.GetType().GetField(value.ToString())?.GetCustomAttributes(typeof(DescriptionAttribute), false).SingleOrDefault() as DescriptionAttribute;
 
             return attribute == null ? value.ToString() : attribute.Description;
         }

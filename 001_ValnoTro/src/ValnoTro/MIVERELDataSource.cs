@@ -65,8 +65,8 @@ namespace ValnoTro
                 gMain.WriteLog(m_strLogCSName, "OnEnableDS", string.Format("Load Configuration end."), gMain.EMLOG_LEVEL.DBG);
 
                 // The form is created through the data source Factory rather than with new, so it
-                // is built the way the TWAIN library expects; a failure here is only logged and
-                // the base enable still runs.
+                // is built the way the TWAIN library expects; a failure here is logged and handed
+                // to the host, and the source is not enabled.
                 m_frmMain = this.Factory.CreateInstance<frmMain>();
                 m_frmMain.MAIN_WINDOW_HANDLE = hwnd;
                 // Closing the window from the user side must ask the host to close the source;
@@ -89,10 +89,11 @@ namespace ValnoTro
             catch (Exception ex)
             {
                 gMain.WriteLog(m_strLogCSName, "OnEnableDS", ex);
+                throw;
             }
 
-            // The base call runs even when setup threw, so the TWAIN state machine still advances
-            // and the host is not left waiting.
+            // The base call runs only when setup succeeded, so the host never waits on a source
+            // that has no window.
             base.OnEnableDS(showUI, modalUI, hwnd);
         }
 
@@ -260,8 +261,8 @@ namespace ValnoTro
 
                 if (m_frmMain != null)
                 {
-                    // Form.Close is called from this worker thread, not the UI thread.
-                    m_frmMain.Close();
+                    // Form.Close runs on the form's own UI thread, not on this worker thread.
+                    m_frmMain.Invoke(new MethodInvoker(m_frmMain.Close));
                 }
             }
             catch (Exception ex)

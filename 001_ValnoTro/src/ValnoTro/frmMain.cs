@@ -288,19 +288,9 @@ namespace ValnoTro
 
                 if (m_Scanner.SCANNER_CONNECTED && m_ScannertStatus == Scanner_ZENROTIA_EXPLICIT.SCANNER_STATUS.ss_ready)
                 {
-                    // The flag is set before the request, so an ss_transfer during the list
-                    // download is not treated as an incoming scan. It is cleared when the request
-                    // returns 0.
-                    m_bScannerGetImageList = true;
-                    // 스캐너에서 이미지의 리스트들을 받아올 때 호출. 해당 스캐너에서 이미지를 전부 받아올 때 까지 호출해야함.
-                    if (m_Scanner.request_image_list_with_name() == 0) // image list 요청함. 여기서 말하는 이미지는 JPG 이미지가 아닌, 스캔해서 스캐너 내부에 저장된 CX 이미지를 말함.
-                    {
-                        m_bScannerGetImageList = false;
-                        throw new Exception(string.Format("Scanner Image list fail. Return : 0", new object[0]));
-                    }
-
-                    // The previous list form is replaced. The list callbacks fill DT_IMAGE_LIST
-                    // only while this form exists and is not disposed.
+                    // The previous list form is replaced before the request, since its list
+                    // callback may arrive on the scanner's thread at once. The list callbacks fill
+                    // DT_IMAGE_LIST only while this form exists and is not disposed.
                     if (null != m_frmScannerImageList)
                     {
                         if (!m_frmScannerImageList.IsDisposed)
@@ -312,6 +302,17 @@ namespace ValnoTro
                     }
 
                     m_frmScannerImageList = new frmScannerImageList(this);
+
+                    // The flag is set before the request, so an ss_transfer during the list
+                    // download is not treated as an incoming scan. It is cleared when the request
+                    // returns 0.
+                    m_bScannerGetImageList = true;
+                    // 스캐너에서 이미지의 리스트들을 받아올 때 호출. 해당 스캐너에서 이미지를 전부 받아올 때 까지 호출해야함.
+                    if (m_Scanner.request_image_list_with_name() == 0) // image list 요청함. 여기서 말하는 이미지는 JPG 이미지가 아닌, 스캔해서 스캐너 내부에 저장된 CX 이미지를 말함.
+                    {
+                        m_bScannerGetImageList = false;
+                        throw new Exception(string.Format("Scanner Image list fail. Return : 0", new object[0]));
+                    }
                 }
                 else
                 {
@@ -608,10 +609,12 @@ namespace ValnoTro
 
                 gMain.WriteLog(m_strLogCSName, "OnScanner_ImageRecvDoneEvent", string.Format("Add Image Start.", new object[0]), gMain.EMLOG_LEVEL.DBG);
                 // The thumbnail keeps a clone, since imgSource is disposed in the finally block
-                // whatever happens.
-                AddImage((Bitmap)EM_LeadTools.RasterImageToImage(imgSource).Clone());
+                // whatever happens, and the converted image here.
+                using (Image imgConverted = EM_LeadTools.RasterImageToImage(imgSource))
+                {
+                    AddImage((Bitmap)imgConverted.Clone());
+                }
                 gMain.WriteLog(m_strLogCSName, "OnScanner_ImageRecvDoneEvent", string.Format("Add Image End.", new object[0]), gMain.EMLOG_LEVEL.DBG);
-                m_bReceivingImage = false;
             }
             catch (Exception ex)
             {
@@ -619,14 +622,15 @@ namespace ValnoTro
             }
             finally
             {
+                m_bReceivingImage = false;
                 if (null != imgSource)
                 {
                     imgSource.Dispose();
                     imgSource = null;
                 }
 
-                // The progress bar is reset and the controls are re-enabled even when loading
-                // failed.
+                // The receiving flag is cleared, the progress bar reset and the controls
+                // re-enabled even when loading failed.
                 SetScannerProgressValue("0");
                 // In WINDOW_CLOSE and WINDOW_KEEP modes every received image is acquired
                 // automatically. In MULTIPLE_IMAGE mode the user presses Acquire instead.
@@ -716,9 +720,8 @@ namespace ValnoTro
                         gMain.WriteLog(m_strLogCSName, "OnScanner_ImageListRcvWithNameDoneEvent", string.Format("m_frmScannerImageList is not null.", new object[0]), gMain.EMLOG_LEVEL.DBG);
                         Scanner_ZENROTIA_EXPLICIT.IMAGE_LIST imgList = (Scanner_ZENROTIA_EXPLICIT.IMAGE_LIST)Marshal.PtrToStructure(image_list, typeof(Scanner_ZENROTIA_EXPLICIT.IMAGE_LIST));
 
-                        // Unlike the other list handler, this one has no date check, so every one
-                        // of the 500 slots is added. Each row goes to the top, so slot 500 ends up
-                        // first.
+                        // As in the other list handler, the first slot with no date ends the list,
+                        // and both runs of slots come out in descending slot order.
                         for (int index = 0; index < 500; index++)
                         {
                             try
@@ -731,8 +734,19 @@ namespace ValnoTro
                                 drNew["IMAGE_DATE"] = DateTime.FromOADate(imgList.image_date[index]).ToString("yyyy-MM-dd HH:mm:ss");
                                 drNew["IMAGE_MODE"] = imgList.image_mode[index].ToDescription();
                                 drNew["IP_SIZE"] = imgList.ip_size[index].ToDescription();
+                                if (imgList.image_date[index] <= 0)
+                                {
+                                    break;
+                                }
 
-                                m_frmScannerImageList.DT_IMAGE_LIST.Rows.InsertAt(drNew, 0);
+                                if (index < imgList.cur_image_num)
+                                {
+                                    m_frmScannerImageList.DT_IMAGE_LIST.Rows.InsertAt(drNew, 0);
+                                }
+                                else
+                                {
+                                    m_frmScannerImageList.DT_IMAGE_LIST.Rows.InsertAt(drNew, (int)imgList.cur_image_num);
+                                }
                             }
                             catch (Exception ex)
                             {

@@ -130,6 +130,7 @@ namespace ValnoTro.Tests
                 {
                     Assert.True(host.WaitReady());
                     string[] names = null;
+                    int rows = 0;
                     Timer dialog = new Timer { Interval = 300 };
                     dialog.Tick += (sender, e) =>
                     {
@@ -142,6 +143,7 @@ namespace ValnoTro.Tests
                         GridControl grid = Ui.Field<GridControl>(list, "Grc_ImageList");
                         GridView view = (GridView)grid.MainView;
                         names = Enumerable.Range(0, 2).Select(i => (string)view.GetDataRow(i)["PATIENT_NAME"]).ToArray();
+                        rows = view.DataRowCount;
                         view.FocusedRowHandle = 1;
                         Cursor.Position = grid.PointToScreen(new Point(100, grid.Font.Height * 2 + 14 + grid.Font.Height / 2 + 3));
                         Ui.Call(grid, "OnDoubleClick", EventArgs.Empty);
@@ -150,6 +152,8 @@ namespace ValnoTro.Tests
                     host.Control<SimpleButton>("Btn_ScanList").PerformClick();
                     Assert.True(host.PumpUntil(() => host.Images.Count == 1));
                     Assert.Equal(new[] { "newer", "older" }, names);
+                    // Only the scanner's stored images are listed, not its empty slots.
+                    Assert.Equal(2, rows);
                     Assert.Equal(new Size(200, 100), host.Images[0].Size);
                 }
             }

@@ -34,6 +34,11 @@ namespace ValnoTro.Tests
                 Assert.True(EM_Common.WriteFile(source, "a.txt", "line2", new UTF8Encoding(false), out message));
                 string file = source + "\\a.txt";
                 Assert.Equal("line1\nline2\n", Encoding.UTF8.GetString(EM_Common.FileReadByte(file, out message)));
+                // A file that another program has open for reading only is read all the same.
+                using (File.OpenRead(file))
+                {
+                    Assert.Equal(12, EM_Common.FileReadByte(file, out message)?.Length);
+                }
                 Assert.Null(EM_Common.FileReadByte(file + ".missing", out message));
                 Assert.Contains("FileNotFoundException", message);
 

@@ -211,6 +211,8 @@ namespace ValnoTro.Tests
                 Assert.Equal(" AND NAME = 'O''Neil'  AND REG_DATE = '2024-01-05' |", query("O'Neil", "20240105"));
                 Assert.Equal(" AND NAME LIKE 'ab%'  AND REG_DATE BETWEEN '2024-01-05 00:00:00' AND '2024-02-01 23:59:59' |", query("ab*", "2024.01.05~2024-02-01"));
                 Assert.Equal(" AND NAME LIKE '5%' |", query("5%", ""));
+                // A checked-list or custom-criteria filter has no simple value and adds no condition.
+                Assert.Equal(" AND NAME = 'A' |", query("A", null));
                 Assert.Equal("|The date format is invalid or the value entered is not accurate. (Ex : '19990101', '1999-01-01', '1999.01.01')", query("", "2024-13-01~2024-02-01"));
                 Assert.Equal("|The date format is invalid or the value entered is not accurate.", query("", "20240101~soon"));
                 Assert.Equal("|The date format is invalid or the value entered is not accurate.", query("", "01/05/2024"));
