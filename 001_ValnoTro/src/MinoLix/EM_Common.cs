@@ -533,7 +533,7 @@ namespace MinoLix
             catch (Exception ex)
             {
                 RetBool = false;
-                strOutPutMsg = string.Format("{0}", ex.ToString());
+                strOutPutMsg = ex.ToString();
             }
 
             return RetBool;

@@ -236,8 +236,8 @@ namespace MinoLix
                         {
                             string str2 = "";
 
-                            string str1 = string.Format("{0}", item.Filter.Value.ToString().Substring(0, nRamge));
-                            str2 = string.Format("{0}", item.Filter.Value.ToString().Substring(nRamge + 1));
+                            string str1 = item.Filter.Value.ToString().Substring(0, nRamge);
+                            str2 = item.Filter.Value.ToString().Substring(nRamge + 1);
 
                             DateTime dtparse;
                             if (!DateTime.TryParseExact(str1, strFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out dtparse))

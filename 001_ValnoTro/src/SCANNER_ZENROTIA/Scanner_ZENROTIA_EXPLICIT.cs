@@ -466,7 +466,7 @@ namespace SCANNER_ZENROTIA
 
                 if (m_hModule == IntPtr.Zero)
                 {
-                    throw new Exception(string.Format("Load Library Fail."));
+                    throw new Exception("Load Library Fail.");
                 }
 
                 IntPtr pFunction = IntPtr.Zero;

@@ -62,7 +62,7 @@ namespace ValnoTro
 
                 gMain.LoadConfiguration();
 
-                gMain.WriteLog(m_strLogCSName, "OnEnableDS", string.Format("Load Configuration end."), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "OnEnableDS", "Load Configuration end.", gMain.EMLOG_LEVEL.DBG);
 
                 // The form is created through the data source Factory rather than with new, so it
                 // is built the way the TWAIN library expects; a failure here is logged and handed
@@ -109,11 +109,11 @@ namespace ValnoTro
                 // disabled.
                 m_bThreadMain = false;
 
-                gMain.WriteLog(m_strLogCSName, "OnDisableDS", string.Format("OnDisableDS Start."), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "OnDisableDS", "OnDisableDS Start.", gMain.EMLOG_LEVEL.DBG);
 
                 if (m_frmMain != null)
                 {
-                    gMain.WriteLog(m_strLogCSName, "OnDisableDS", string.Format("Main form not null."), gMain.EMLOG_LEVEL.DBG);
+                    gMain.WriteLog(m_strLogCSName, "OnDisableDS", "Main form not null.", gMain.EMLOG_LEVEL.DBG);
 
                     m_frmMain.Close();
                 }
@@ -136,7 +136,7 @@ namespace ValnoTro
         /// </summary>
         protected override void OnCloseDSReq()
         {
-            gMain.WriteLog(m_strLogCSName, "OnCloseDSReq", string.Format("OnCloseDSReq Start."), gMain.EMLOG_LEVEL.DBG);
+            gMain.WriteLog(m_strLogCSName, "OnCloseDSReq", "OnCloseDSReq Start.", gMain.EMLOG_LEVEL.DBG);
 
             // Clearing the flag here ends any running close thread before the host disables the
             // source.
@@ -152,12 +152,12 @@ namespace ValnoTro
         {
             try
             {
-                gMain.WriteLog(m_strLogCSName, "OnXferReady", string.Format("OnXferReady Start."), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "OnXferReady", "OnXferReady Start.", gMain.EMLOG_LEVEL.DBG);
 
                 //스캔된 이미지 개수만큼 설정 해줘야함
                 if (m_frmMain != null)
                 {
-                    gMain.WriteLog(m_strLogCSName, "OnXferReady", string.Format("m_frmMain not null."), gMain.EMLOG_LEVEL.DBG);
+                    gMain.WriteLog(m_strLogCSName, "OnXferReady", "m_frmMain not null.", gMain.EMLOG_LEVEL.DBG);
 
                     // PendingXfers tells the host how many images remain; the cast to ushort keeps
                     // only the low 16 bits, so a count above 65535 would wrap.
@@ -257,7 +257,7 @@ namespace ValnoTro
                     Thread.Sleep(100);
                 }
 
-                gMain.WriteLog(m_strLogCSName, "Thread_Main", string.Format("Close Main form."), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "Thread_Main", "Close Main form.", gMain.EMLOG_LEVEL.DBG);
 
                 if (m_frmMain != null)
                 {

@@ -94,28 +94,28 @@ namespace ValnoTro
         {
             if (m.Msg == WM_SCAN_PROGRESS)
             {
-                gMain.WriteLog(m_strLogCSName, "WndProc", string.Format("Input WM_SCAN_PROGRESS", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "WndProc", "Input WM_SCAN_PROGRESS", gMain.EMLOG_LEVEL.DBG);
 
                 // A scan transfer has started, so any open list form is closed first.
                 if (null != m_frmScannerImageList)
                 {
-                    gMain.WriteLog(m_strLogCSName, "WndProc", string.Format("WM_SCANNER_DISCONNECTED - m_frmScannerImageList not null.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                    gMain.WriteLog(m_strLogCSName, "WndProc", "WM_SCANNER_DISCONNECTED - m_frmScannerImageList not null.", gMain.EMLOG_LEVEL.DBG);
                     m_frmScannerImageList.Close();
                     m_frmScannerImageList.Dispose();
                     m_frmScannerImageList = null;
                 }
 
-                SetScannerDescription(string.Format("Scan Image...", new object[0]));
+                SetScannerDescription("Scan Image...");
             }
             else if (m.Msg == WM_SCANNER_DISCONNECTED)
             {
-                gMain.WriteLog(m_strLogCSName, "WndProc", string.Format("Input WM_SCANNER_DISCONNECTED", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "WndProc", "Input WM_SCANNER_DISCONNECTED", gMain.EMLOG_LEVEL.DBG);
                 // Clearing the flag lets the next ss_ready re-enable the controls.
                 m_Scanner.SCANNER_CONNECTED = false;
 
                 if (null != m_frmScannerImageList)
                 {
-                    gMain.WriteLog(m_strLogCSName, "WndProc", string.Format("WM_SCANNER_DISCONNECTED - m_frmScannerImageList not null.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                    gMain.WriteLog(m_strLogCSName, "WndProc", "WM_SCANNER_DISCONNECTED - m_frmScannerImageList not null.", gMain.EMLOG_LEVEL.DBG);
                     m_frmScannerImageList.Close();
                     m_frmScannerImageList.Dispose();
                     m_frmScannerImageList = null;
@@ -126,7 +126,7 @@ namespace ValnoTro
             else if (m.Msg == WM_GET_IMAGE_LIST)
             {
                 int nImgIndex = -1;
-                gMain.WriteLog(m_strLogCSName, "WndProc", string.Format("Input WM_GET_IMAGE_LIST", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "WndProc", "Input WM_GET_IMAGE_LIST", gMain.EMLOG_LEVEL.DBG);
 
                 // The flag is cleared before request_image, so the transfer that request starts is
                 // handled as an image receive in OnScanner_StatusEvent.
@@ -150,9 +150,9 @@ namespace ValnoTro
             }
             else if (m.Msg == WM_IMAGE_ACQUIRE)
             {
-                gMain.WriteLog(m_strLogCSName, "WndProc", string.Format("WM_IMAGE_ACQUIRE - Acquire Image", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "WndProc", "WM_IMAGE_ACQUIRE - Acquire Image", gMain.EMLOG_LEVEL.DBG);
                 Tmr_AcquireImage.Start();
-                gMain.WriteLog(m_strLogCSName, "WndProc", string.Format("WM_IMAGE_ACQUIRE - Acquire Image #End", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "WndProc", "WM_IMAGE_ACQUIRE - Acquire Image #End", gMain.EMLOG_LEVEL.DBG);
             }
             else
             {
@@ -224,7 +224,7 @@ namespace ValnoTro
 
             if (null != m_frmScannerImageList)
             {
-                gMain.WriteLog(m_strLogCSName, "frmMain_FormClosed", string.Format("m_frmScannerImageList not null.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "frmMain_FormClosed", "m_frmScannerImageList not null.", gMain.EMLOG_LEVEL.DBG);
                 m_frmScannerImageList.Close();
                 m_frmScannerImageList.Dispose();
                 m_frmScannerImageList = null;
@@ -235,26 +235,26 @@ namespace ValnoTro
 
             if (null != m_Scanner) // CLOSE SCANNER
             {
-                gMain.WriteLog(m_strLogCSName, "frmMain_FormClosed", string.Format("Scanner is not null.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "frmMain_FormClosed", "Scanner is not null.", gMain.EMLOG_LEVEL.DBG);
 
                 // close_scanner_sdk() 함수 : 스캐너 SDK를 닫을 때 호출한다. 
                 m_Scanner.close_scanner_sdk();
                 m_Scanner.SCANNER_CONNECTED = false;
 
-                gMain.WriteLog(m_strLogCSName, "frmMain_FormClosed", string.Format("Scanner FreeDLL.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "frmMain_FormClosed", "Scanner FreeDLL.", gMain.EMLOG_LEVEL.DBG);
                 string strOutMdg = "";
                 // A failed FreeDLL is only logged, and closing carries on.
                 if (!m_Scanner.FreeDLL(out strOutMdg)) // Dll 해제
                 {
                     gMain.WriteLog(m_strLogCSName, "frmMain_FormClosed", string.Format("Scanner FreeDLL Fail. Message : {0}", strOutMdg), gMain.EMLOG_LEVEL.DBG);
                 }
-                gMain.WriteLog(m_strLogCSName, "frmMain_FormClosed", string.Format("Scanner FreeDLL End.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "frmMain_FormClosed", "Scanner FreeDLL End.", gMain.EMLOG_LEVEL.DBG);
             }
         }
 
         private void Btn_Exit_Click(object sender, EventArgs e)
         {
-            gMain.WriteLog(m_strLogCSName, "Btn_Exit_Click", string.Format("Exit Button Click.", new object[0]), gMain.EMLOG_LEVEL.COM);
+            gMain.WriteLog(m_strLogCSName, "Btn_Exit_Click", "Exit Button Click.", gMain.EMLOG_LEVEL.COM);
             Close();
         }
 
@@ -262,7 +262,7 @@ namespace ValnoTro
         {
             try
             {
-                gMain.WriteLog(m_strLogCSName, "Btn_Setting_Click", string.Format("Setting Button Click.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "Btn_Setting_Click", "Setting Button Click.", gMain.EMLOG_LEVEL.DBG);
                 // Options are shown only when connected and the last status is ready. Otherwise
                 // the exception is logged and nothing else happens.
                 if (m_Scanner.SCANNER_CONNECTED && m_ScannertStatus == Scanner_ZENROTIA_EXPLICIT.SCANNER_STATUS.ss_ready)
@@ -284,7 +284,7 @@ namespace ValnoTro
         {
             try
             {
-                gMain.WriteLog(m_strLogCSName, "Btn_ScanList_Click", string.Format("Scanner List Button Click.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "Btn_ScanList_Click", "Scanner List Button Click.", gMain.EMLOG_LEVEL.DBG);
 
                 if (m_Scanner.SCANNER_CONNECTED && m_ScannertStatus == Scanner_ZENROTIA_EXPLICIT.SCANNER_STATUS.ss_ready)
                 {
@@ -311,7 +311,7 @@ namespace ValnoTro
                     if (m_Scanner.request_image_list_with_name() == 0) // image list 요청함. 여기서 말하는 이미지는 JPG 이미지가 아닌, 스캔해서 스캐너 내부에 저장된 CX 이미지를 말함.
                     {
                         m_bScannerGetImageList = false;
-                        throw new Exception(string.Format("Scanner Image list fail. Return : 0", new object[0]));
+                        throw new Exception("Scanner Image list fail. Return : 0");
                     }
                 }
                 else
@@ -333,7 +333,7 @@ namespace ValnoTro
             {
                 OnAcquireImageRequred(EventArgs.Empty);
             }
-            gMain.WriteLog(m_strLogCSName, "Btn_Acquire_Click", string.Format("Acquire Button Click. ###END", new object[0]), gMain.EMLOG_LEVEL.DBG);
+            gMain.WriteLog(m_strLogCSName, "Btn_Acquire_Click", "Acquire Button Click. ###END", gMain.EMLOG_LEVEL.DBG);
         }
 
         private void Tmr_ScannerConnTimeout_Tick(object sender, EventArgs e)
@@ -387,13 +387,13 @@ namespace ValnoTro
 
             try
             {
-                gMain.WriteLog(m_strLogCSName, "Tmr_ScannerConnection_Tick", string.Format("Timer ScannerConnection Start. ", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "Tmr_ScannerConnection_Tick", "Timer ScannerConnection Start. ", gMain.EMLOG_LEVEL.DBG);
 
                 SetScannerDescription("Initializing..");
                 // Scanner Initialize
                 if (Scanner_Initialize(out strOutMsg))
                 {
-                    gMain.WriteLog(m_strLogCSName, "Tmr_ScannerConnection_Tick", string.Format("Scanner Initialize Success", new object[0]), gMain.EMLOG_LEVEL.COM);
+                    gMain.WriteLog(m_strLogCSName, "Tmr_ScannerConnection_Tick", "Scanner Initialize Success", gMain.EMLOG_LEVEL.COM);
                     SetScannerDescription("initialization successful.");
                     m_bScannerInitialize = true;
                     SetScannerDescription("Scanner Connecting..");
@@ -417,9 +417,9 @@ namespace ValnoTro
         private void Tmr_AcquireImage_Tick(object sender, EventArgs e)
         {
             Tmr_AcquireImage.Stop();
-            gMain.WriteLog(m_strLogCSName, "Tmr_AcquireImage_Tick", string.Format("Acquire Image Timer start.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+            gMain.WriteLog(m_strLogCSName, "Tmr_AcquireImage_Tick", "Acquire Image Timer start.", gMain.EMLOG_LEVEL.DBG);
             Btn_Acquire_Click(null, null);
-            gMain.WriteLog(m_strLogCSName, "Tmr_AcquireImage_Tick", string.Format("Acquire Image Timer end.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+            gMain.WriteLog(m_strLogCSName, "Tmr_AcquireImage_Tick", "Acquire Image Timer end.", gMain.EMLOG_LEVEL.DBG);
         }
 
         /// <summary>
@@ -435,7 +435,7 @@ namespace ValnoTro
             }
             else
             {
-                gMain.WriteLog(m_strLogCSName, "OnAcquireImageRequred", string.Format("Acquire Image Callback is null", new object[0]), gMain.EMLOG_LEVEL.CRI);
+                gMain.WriteLog(m_strLogCSName, "OnAcquireImageRequred", "Acquire Image Callback is null", gMain.EMLOG_LEVEL.CRI);
             }
         }
 
@@ -447,7 +447,7 @@ namespace ValnoTro
         {
             try
             {
-                gMain.WriteLog(m_strLogCSName, "AddImage", string.Format("Add Image start", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "AddImage", "Add Image start", gMain.EMLOG_LEVEL.DBG);
 
                 ucThumbnail thumb = new ucThumbnail(this);
                 thumb.SCAN_IMAGE = paraImage;
@@ -472,7 +472,7 @@ namespace ValnoTro
 
         public bool Scanner_Initialize(out string strParaOutputMsg)
         {
-            gMain.WriteLog(m_strLogCSName, "Scanner_Initialize", string.Format("Scanner_Initialize Start", new object[0]), gMain.EMLOG_LEVEL.DBG);
+            gMain.WriteLog(m_strLogCSName, "Scanner_Initialize", "Scanner_Initialize Start", gMain.EMLOG_LEVEL.DBG);
             strParaOutputMsg = "";
             bool bReturn = false;
             string strOutMsg = "";
@@ -548,7 +548,7 @@ namespace ValnoTro
                         m_bReceivingImage = false;
                         EM_API.PostMessage(this.Handle, WM_SCANNER_DISCONNECTED, 0, 0);
                         SetScannerDescription("Scanner disconnected");
-                        gMain.WriteLog(m_strLogCSName, "OnScanner_StatusEvent", string.Format("Scanner disconnected.(waiting)", new object[0]), gMain.EMLOG_LEVEL.CRI);
+                        gMain.WriteLog(m_strLogCSName, "OnScanner_StatusEvent", "Scanner disconnected.(waiting)", gMain.EMLOG_LEVEL.CRI);
                         CtrlEnable(false);
                     }
                 }
@@ -564,7 +564,7 @@ namespace ValnoTro
                     {
                         m_bReceivingImage = true;
                         EM_API.PostMessage(this.Handle, WM_SCAN_PROGRESS, 0, 0);
-                        gMain.WriteLog(m_strLogCSName, "OnScanner_StatusEvent", string.Format("ss_transfer - Scanner image", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                        gMain.WriteLog(m_strLogCSName, "OnScanner_StatusEvent", "ss_transfer - Scanner image", gMain.EMLOG_LEVEL.DBG);
                         CtrlEnable(false);
                     }
                 }
@@ -574,7 +574,7 @@ namespace ValnoTro
                     m_Scanner.SCANNER_CONNECTED = false;
                     CtrlEnable(false);
                     SetScannerDescription("Scanner disconnected");
-                    gMain.WriteLog(m_strLogCSName, "OnScanner_StatusEvent", string.Format("Scanner disconnected.", new object[0]), gMain.EMLOG_LEVEL.CRI);
+                    gMain.WriteLog(m_strLogCSName, "OnScanner_StatusEvent", "Scanner disconnected.", gMain.EMLOG_LEVEL.CRI);
                 }
             }
             catch (Exception ex)
@@ -585,7 +585,7 @@ namespace ValnoTro
 
         public void OnScanner_ImageRecvDoneEvent(IntPtr miverel_image)
         {
-            gMain.WriteLog(m_strLogCSName, "OnScanner_ImageRecvDoneEvent", string.Format("Image received", new object[0]), gMain.EMLOG_LEVEL.DBG);
+            gMain.WriteLog(m_strLogCSName, "OnScanner_ImageRecvDoneEvent", "Image received", gMain.EMLOG_LEVEL.DBG);
 
             // The structure is copied out of unmanaged memory before the try, so a failure here is
             // not logged by this handler.
@@ -607,14 +607,14 @@ namespace ValnoTro
                     throw new Exception(string.Format("Image Load Fail - {0}", strOutMsg));
                 }
 
-                gMain.WriteLog(m_strLogCSName, "OnScanner_ImageRecvDoneEvent", string.Format("Add Image Start.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "OnScanner_ImageRecvDoneEvent", "Add Image Start.", gMain.EMLOG_LEVEL.DBG);
                 // The thumbnail keeps a clone, since imgSource is disposed in the finally block
                 // whatever happens, and the converted image here.
                 using (Image imgConverted = EM_LeadTools.RasterImageToImage(imgSource))
                 {
                     AddImage((Bitmap)imgConverted.Clone());
                 }
-                gMain.WriteLog(m_strLogCSName, "OnScanner_ImageRecvDoneEvent", string.Format("Add Image End.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "OnScanner_ImageRecvDoneEvent", "Add Image End.", gMain.EMLOG_LEVEL.DBG);
             }
             catch (Exception ex)
             {
@@ -638,7 +638,7 @@ namespace ValnoTro
                     gMain.ProgramInfo.Twain_AcquireType == gMain.TWAIN_ACQUIRE_WINDOW_TYPE.WINDOW_KEEP)
                 {
                     SetScannerDescription("Image Acquire");
-                    gMain.WriteLog(m_strLogCSName, "OnScanner_ImageRecvDoneEvent", string.Format("Image Acquire..", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                    gMain.WriteLog(m_strLogCSName, "OnScanner_ImageRecvDoneEvent", "Image Acquire..", gMain.EMLOG_LEVEL.DBG);
                     // 여기서 바로 Acquire 해버리면 Scanner Thread 에서 EM Thread 에 접근하므로 Dead Lock 에 빠질 수 있다.
                     EM_API.PostMessage(this.Handle, WM_IMAGE_ACQUIRE, 0, 0);
                 }
@@ -650,13 +650,13 @@ namespace ValnoTro
         {
             try
             {
-                gMain.WriteLog(m_strLogCSName, "OnScanner_ImageListRcvDoneEvent", string.Format("OnScanner_ImageListRcvDoneEvent Start.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "OnScanner_ImageListRcvDoneEvent", "OnScanner_ImageListRcvDoneEvent Start.", gMain.EMLOG_LEVEL.DBG);
 
                 if (null != m_frmScannerImageList)
                 {
                     if (!m_frmScannerImageList.IsDisposed)
                     {
-                        gMain.WriteLog(m_strLogCSName, "OnScanner_ImageListRcvWithNameDoneEvent", string.Format("m_frmScannerImageList is not null.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                        gMain.WriteLog(m_strLogCSName, "OnScanner_ImageListRcvWithNameDoneEvent", "m_frmScannerImageList is not null.", gMain.EMLOG_LEVEL.DBG);
                         Scanner_ZENROTIA_EXPLICIT.IMAGE_LIST imgList = (Scanner_ZENROTIA_EXPLICIT.IMAGE_LIST)Marshal.PtrToStructure(image_list, typeof(Scanner_ZENROTIA_EXPLICIT.IMAGE_LIST));
                         for (int index = 0; index < 500; index++)
                         {
@@ -711,13 +711,13 @@ namespace ValnoTro
         {
             try
             {
-                gMain.WriteLog(m_strLogCSName, "OnScanner_ImageListRcvWithNameDoneEvent", string.Format("OnScanner_ImageListRcvWithNameDoneEvent Start.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "OnScanner_ImageListRcvWithNameDoneEvent", "OnScanner_ImageListRcvWithNameDoneEvent Start.", gMain.EMLOG_LEVEL.DBG);
 
                 if (null != m_frmScannerImageList)
                 {
                     if (!m_frmScannerImageList.IsDisposed)
                     {
-                        gMain.WriteLog(m_strLogCSName, "OnScanner_ImageListRcvWithNameDoneEvent", string.Format("m_frmScannerImageList is not null.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                        gMain.WriteLog(m_strLogCSName, "OnScanner_ImageListRcvWithNameDoneEvent", "m_frmScannerImageList is not null.", gMain.EMLOG_LEVEL.DBG);
                         Scanner_ZENROTIA_EXPLICIT.IMAGE_LIST imgList = (Scanner_ZENROTIA_EXPLICIT.IMAGE_LIST)Marshal.PtrToStructure(image_list, typeof(Scanner_ZENROTIA_EXPLICIT.IMAGE_LIST));
 
                         // As in the other list handler, the first slot with no date ends the list,
@@ -911,7 +911,7 @@ namespace ValnoTro
         {
             try
             {
-                gMain.WriteLog(m_strLogCSName, "ucThumb_Destroyed", string.Format("Destroyed thumbnail.", new object[0]), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "ucThumb_Destroyed", "Destroyed thumbnail.", gMain.EMLOG_LEVEL.DBG);
                 ((ucThumbnail)sender).Close();
             }
             catch (Exception ex)

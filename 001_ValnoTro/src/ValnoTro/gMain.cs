@@ -119,7 +119,7 @@ namespace ValnoTro
             int iValue = -1;
             try
             {
-                WriteLog(m_strLogCSName, "LoadConfiguration", string.Format("Load Configuration start."), gMain.EMLOG_LEVEL.DBG);
+                WriteLog(m_strLogCSName, "LoadConfiguration", "Load Configuration start.", gMain.EMLOG_LEVEL.DBG);
 
                 //AppData 경로
                 ProgramInfo.AppDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "VSP");
@@ -272,7 +272,7 @@ namespace ValnoTro
             // One folder per day named yyyyMMdd, each holding a single Twain.txt, so logs split by
             // date.
             string strFileDir = string.Format(@"{0}\{1}", ProgramInfo.LogPath, DateTime.Now.ToString(@"yyyyMMdd"));
-            string strFileName = string.Format(@"Twain.txt");
+            string strFileName = @"Twain.txt";
             string strRetMsg = "";
             string strLogMsg = string.Format("[{0}] ({1} - {2}) {3}", DateTime.Now.ToString(@"HH:mm:ss.fff"), strCSName, strFuncName, strParaLogMsg);
 
