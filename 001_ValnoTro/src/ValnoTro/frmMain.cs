@@ -24,10 +24,10 @@ namespace ValnoTro
         /// trigger runs later on the UI thread through WndProc. Handled messages return without
         /// calling base.WndProc.
         /// </summary>
-        private const int WM_SCAN_PROGRESS = 0x401;
-        private const int WM_SCANNER_DISCONNECTED = 0x402;
-        private const int WM_GET_IMAGE_LIST = 0x403;
-        private const int WM_IMAGE_ACQUIRE = 0x404;
+        private const int WM_SCAN_PROGRESS = EM_Common.WM_USER + 1;
+        private const int WM_SCANNER_DISCONNECTED = EM_Common.WM_USER + 2;
+        private const int WM_GET_IMAGE_LIST = EM_Common.WM_USER + 3;
+        private const int WM_IMAGE_ACQUIRE = EM_Common.WM_USER + 4;
         private string m_strLogCSName = "frmMain";
         private Scanner_ZENROTIA_EXPLICIT m_Scanner = new Scanner_ZENROTIA_EXPLICIT();
         private Scanner_ZENROTIA_EXPLICIT.CALLBACK_SET2 m_ScannerCBSet2;
@@ -658,7 +658,7 @@ namespace ValnoTro
                     {
                         gMain.WriteLog(m_strLogCSName, "OnScanner_ImageListRcvWithNameDoneEvent", "m_frmScannerImageList is not null.", gMain.EMLOG_LEVEL.DBG);
                         Scanner_ZENROTIA_EXPLICIT.IMAGE_LIST imgList = (Scanner_ZENROTIA_EXPLICIT.IMAGE_LIST)Marshal.PtrToStructure(image_list, typeof(Scanner_ZENROTIA_EXPLICIT.IMAGE_LIST));
-                        for (int index = 0; index < 500; index++)
+                        for (int index = 0; index < (int)Scanner_ZENROTIA_EXPLICIT.CONSTANTS.MAX_IMAGE_SIZE; index++)
                         {
                             try
                             {
@@ -722,7 +722,7 @@ namespace ValnoTro
 
                         // As in the other list handler, the first slot with no date ends the list,
                         // and both runs of slots come out in descending slot order.
-                        for (int index = 0; index < 500; index++)
+                        for (int index = 0; index < (int)Scanner_ZENROTIA_EXPLICIT.CONSTANTS.MAX_IMAGE_SIZE; index++)
                         {
                             try
                             {
@@ -830,7 +830,7 @@ namespace ValnoTro
             {
                 if (((ucThumbnail)Flp_ScanImage.Controls[i]).ACQUIRE_IMAGE)
                 {
-                    nCheckCount++;;
+                    nCheckCount++;
                 }
             }
 
