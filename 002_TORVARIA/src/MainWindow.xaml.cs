@@ -349,7 +349,7 @@ namespace TORVARIA
 
         private void mainImage_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            Point p = e.GetPosition((IInputElement)mainImage);
+            Point p = e.GetPosition(mainImage);
 
             topLeft = p;
             tempRect.Width = 0;
@@ -366,7 +366,7 @@ namespace TORVARIA
         {
             if (dragging)
             {
-                Point p = e.GetPosition((IInputElement)mainImage);
+                Point p = e.GetPosition(mainImage);
 
                 // The corner is normalised so that dragging in any direction gives a positive
                 // width and height.
@@ -400,7 +400,7 @@ namespace TORVARIA
         private void mainImage_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
             dragging = true;
-            topLeft = e.GetPosition((IInputElement)mainImage);
+            topLeft = e.GetPosition(mainImage);
             tempRect.Width = 0;
             tempRect.Height = 0;
             tempRect.Stroke = Brushes.Green;

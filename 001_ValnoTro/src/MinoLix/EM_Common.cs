@@ -250,7 +250,7 @@ namespace MinoLix
             strParaRet = "";
             bool RetBool;
             RetBool = false;
-            StreamWriter sw = null; ;
+            StreamWriter sw = null;
 
             try
             {
@@ -411,7 +411,7 @@ namespace MinoLix
         /// <returns></returns>
         public static string ProcGetAppName(System.Reflection.Assembly assObj)
         {
-            return assObj.GetName().Name.ToString();
+            return assObj.GetName().Name;
         }
 
         /// <summary>
@@ -658,7 +658,7 @@ namespace MinoLix
                     for (int i = 0; i < AllFileArr.Length; i++)
                     {
                         string strTagFile = "";
-                        strSrcFilePath = AllFileArr[i].ToString();
+                        strSrcFilePath = AllFileArr[i];
                         strTagFile = string.Format(@"{0}\{1}", strParaDestPath, System.IO.Path.GetFileName(strSrcFilePath)); // 대상파일 이름
                         if (!File.Exists(strTagFile))
                         {
@@ -679,7 +679,7 @@ namespace MinoLix
                     string strTagDir = "";
                     for (int dirIdx = 0; dirIdx < AllDirArr.Length; dirIdx++)
                     {
-                        strSrcDirPath = AllDirArr[dirIdx].ToString();
+                        strSrcDirPath = AllDirArr[dirIdx];
                         strTagDir = string.Format(@"{0}\{1}", strParaDestPath, System.IO.Path.GetFileName(strSrcDirPath));
                         if (!CopyDirectoryAllFiles(strSrcDirPath, strTagDir, out strOutPutMsg)) 
                             throw new Exception(strOutPutMsg);

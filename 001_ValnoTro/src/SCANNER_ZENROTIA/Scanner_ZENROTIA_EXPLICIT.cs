@@ -207,15 +207,15 @@ namespace SCANNER_ZENROTIA
         public struct TORVARIA_N2N_DEVICE
         {
             //char[12]
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)12)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 12)]
             public char[] name;
 
             //unsigned char[4]
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)4)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
             public byte[] device_ipaddr;
 
             //unsigned char[4]
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)4)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
             public byte[] host_ipaddr;
 
             //TORVARIA_N2n_Device_State

@@ -139,13 +139,12 @@ namespace ValnoTro
                 // The selection colour is read from the current DevExpress button skin image so it
                 // follows the active skin.
                 DevExpress.Skins.SkinElement skinButton = DevExpress.Skins.CommonSkins.GetSkin(DevExpress.LookAndFeel.UserLookAndFeel.Default)[DevExpress.Skins.CommonSkins.SkinButton];
-                var imageSize = ((Bitmap)skinButton.Image.Image).Size;
                 Bitmap bitmap = (Bitmap)skinButton.Image.Image;
                 int rowOfSelectedColor = 4;
                 // The pixel is taken at x 4 and y one sixth of the image height plus 4; for a
                 // height of 120 that is y 24. GetPixel throws if the image is smaller, and the
                 // catch then skips the remaining settings.
-                int colOfSelectedColor = imageSize.Height / 6 + 4;
+                int colOfSelectedColor = bitmap.Height / 6 + 4;
                 ProgramInfo.SelectedColor = bitmap.GetPixel(rowOfSelectedColor, colOfSelectedColor);
                 //Log Level
                 iValue = -1;
