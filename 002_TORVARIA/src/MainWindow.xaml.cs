@@ -76,17 +76,17 @@ namespace TORVARIA
                 var width = int.Parse(imageWidthTextBox.Text);
                 var height = int.Parse(imageHeightTextBox.Text);
 
-                if (tiffComboBox.IsChecked == true)
+                if (tiffCheckBox.IsChecked == true)
                 {
                     var decoder = new TiffBitmapDecoder(new Uri(filename), BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
-                    var framen = decoder.Frames[0];
+                    var frame = decoder.Frames[0];
 
-                    ushort[] read_imagen = new ushort[width * height];
-                    framen.CopyPixels(read_imagen, 2 * width, 0);
+                    ushort[] framePixels = new ushort[width * height];
+                    frame.CopyPixels(framePixels, 2 * width, 0);
 
                     for (int i = 0; i < width * height; i++)
                     {
-                        output[i + offset] = read_imagen[i];
+                        output[i + offset] = framePixels[i];
                     }
                 }
                 else

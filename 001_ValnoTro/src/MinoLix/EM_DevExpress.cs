@@ -477,9 +477,9 @@ namespace MinoLix
         {
             if (CtrlZoomTrackBar.InvokeRequired)
             {
-                DelegateSetZoomTrackBarCtrlEditValue TextEditNullText = new DelegateSetZoomTrackBarCtrlEditValue(SetZoomTrackBarCtrlEditValue);
+                DelegateSetZoomTrackBarCtrlEditValue ZoomTrackBarEditValue = new DelegateSetZoomTrackBarCtrlEditValue(SetZoomTrackBarCtrlEditValue);
 
-                CtrlZoomTrackBar.Invoke(TextEditNullText, new object[] { CtrlZoomTrackBar, strParaText });
+                CtrlZoomTrackBar.Invoke(ZoomTrackBarEditValue, new object[] { CtrlZoomTrackBar, strParaText });
             }
             else
             {
@@ -546,9 +546,9 @@ namespace MinoLix
         {
             if (CtrlCheckEdit.InvokeRequired)
             {
-                DelegateSetCheckEditChecked TextEditNullText = new DelegateSetCheckEditChecked(SetCheckEditChecked);
+                DelegateSetCheckEditChecked CheckEditChecked = new DelegateSetCheckEditChecked(SetCheckEditChecked);
 
-                CtrlCheckEdit.Invoke(TextEditNullText, new object[] { CtrlCheckEdit, bParaChecked });
+                CtrlCheckEdit.Invoke(CheckEditChecked, new object[] { CtrlCheckEdit, bParaChecked });
             }
             else
             {
@@ -568,8 +568,8 @@ namespace MinoLix
         {
             if (lookupEdit.InvokeRequired)
             {
-                SetLookupEditDataBinding SetBindingComboBoxEdit = new SetLookupEditDataBinding(SetBindingLookupEdit);
-                frm.Invoke(SetBindingComboBoxEdit, new object[] { frm, lookupEdit, dtPara, strParaDisplayMember, strParaValueMember });
+                SetLookupEditDataBinding BindingLookupEdit = new SetLookupEditDataBinding(SetBindingLookupEdit);
+                frm.Invoke(BindingLookupEdit, new object[] { frm, lookupEdit, dtPara, strParaDisplayMember, strParaValueMember });
                 return;
             }
 

@@ -324,7 +324,7 @@ namespace SCANNER_ZENROTIA
         /// wide-character entry point.
         /// </summary>
         [DllImport("kernel32.dll", CharSet = CharSet.Ansi)]
-        static extern IntPtr GetProcAddress(IntPtr hwnd, string procedureName);
+        static extern IntPtr GetProcAddress(IntPtr hModule, string procedureName);
 
         [DllImport("kernel32.dll")]
         static extern bool FreeLibrary(IntPtr hModule);

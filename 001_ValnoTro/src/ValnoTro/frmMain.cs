@@ -589,17 +589,17 @@ namespace ValnoTro
 
             // The structure is copied out of unmanaged memory before the try, so a failure here is
             // not logged by this handler.
-            Scanner_ZENROTIA_EXPLICIT.MIVEREL_IMAGE cruximg = (Scanner_ZENROTIA_EXPLICIT.MIVEREL_IMAGE)Marshal.PtrToStructure(miverel_image, typeof(Scanner_ZENROTIA_EXPLICIT.MIVEREL_IMAGE));
+            Scanner_ZENROTIA_EXPLICIT.MIVEREL_IMAGE receivedImage = (Scanner_ZENROTIA_EXPLICIT.MIVEREL_IMAGE)Marshal.PtrToStructure(miverel_image, typeof(Scanner_ZENROTIA_EXPLICIT.MIVEREL_IMAGE));
             string strOutMsg = "";
             Leadtools.RasterImage imgSource = null;
 
 
             try
             {
-                gMain.WriteLog(m_strLogCSName, "OnScanner_ImageRecvDoneEvent", string.Format("Image info. Width : {0} Height : {1} IP Size : {2} Resolution : {3} ", cruximg.width.ToString(), cruximg.height.ToString(), cruximg.ip.ToDescription(), cruximg.image_resolution.ToDescription()), gMain.EMLOG_LEVEL.DBG);
+                gMain.WriteLog(m_strLogCSName, "OnScanner_ImageRecvDoneEvent", string.Format("Image info. Width : {0} Height : {1} IP Size : {2} Resolution : {3} ", receivedImage.width.ToString(), receivedImage.height.ToString(), receivedImage.ip.ToDescription(), receivedImage.image_resolution.ToDescription()), gMain.EMLOG_LEVEL.DBG);
                 SetScannerDescription("Load Image..");
 
-                imgSource = EM_LeadTools.CodecLoadImage(cruximg.image_data, cruximg.width, cruximg.height, (int)cruximg.image_resolution, 16, out strOutMsg);
+                imgSource = EM_LeadTools.CodecLoadImage(receivedImage.image_data, receivedImage.width, receivedImage.height, (int)receivedImage.image_resolution, 16, out strOutMsg);
 
                 // Image load fail
                 if (null == imgSource)

@@ -140,12 +140,12 @@ namespace ValnoTro
                 // follows the active skin.
                 DevExpress.Skins.SkinElement skinButton = DevExpress.Skins.CommonSkins.GetSkin(DevExpress.LookAndFeel.UserLookAndFeel.Default)[DevExpress.Skins.CommonSkins.SkinButton];
                 Bitmap bitmap = (Bitmap)skinButton.Image.Image;
-                int rowOfSelectedColor = 4;
+                int xOfSelectedColor = 4;
                 // The pixel is taken at x 4 and y one sixth of the image height plus 4; for a
                 // height of 120 that is y 24. GetPixel throws if the image is smaller, and the
                 // catch then skips the remaining settings.
-                int colOfSelectedColor = bitmap.Height / 6 + 4;
-                ProgramInfo.SelectedColor = bitmap.GetPixel(rowOfSelectedColor, colOfSelectedColor);
+                int yOfSelectedColor = bitmap.Height / 6 + 4;
+                ProgramInfo.SelectedColor = bitmap.GetPixel(xOfSelectedColor, yOfSelectedColor);
                 //Log Level
                 iValue = -1;
                 // A missing or non-numeric value falls back to 0, which logs only critical
