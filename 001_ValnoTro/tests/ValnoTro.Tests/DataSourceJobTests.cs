@@ -15,7 +15,7 @@ using Xunit;
 
 namespace ValnoTro.Tests
 {
-    /// <summary>The driver's jobs (V1 to V8), run through the data source as the TWAIN host example joins it.</summary>
+    /// <summary>The driver's jobs, run through the data source as the TWAIN host example joins it.</summary>
     public class DataSourceJobTests
     {
         [Fact]
@@ -47,7 +47,7 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
-        public void V1_OpenReadsCapabilitiesAndEnableShowsTheSkinnedPanelAtTheBottomRight()
+        public void OpenReadsCapabilitiesAndEnableShowsTheSkinnedPanelAtTheBottomRight()
         {
             using (new DataFolder(acquireType: 2, timeout: 7, level: 1))
             using (TestHost host = new TestHost(enable: false))
@@ -72,7 +72,7 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
-        public void V2_StatusAndLampFollowTheScannerAndTheButtonsGoOffOnDisconnect()
+        public void StatusAndLampFollowTheScannerAndTheButtonsGoOffOnDisconnect()
         {
             using (DataFolder data = new DataFolder())
             using (TestHost host = new TestHost())
@@ -92,7 +92,7 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
-        public void V2_NoConnectionWithinTimeoutClosesTheSdk()
+        public void NoConnectionWithinTimeoutClosesTheSdk()
         {
             using (DataFolder data = new DataFolder(timeout: 1, plates: false))
             using (TestHost host = new TestHost())
@@ -104,7 +104,7 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
-        public void V3_AScanBecomesAThumbnailAndReachesTheHost()
+        public void AScanBecomesAThumbnailAndReachesTheHost()
         {
             using (DataFolder data = new DataFolder(acquireType: 1))
             using (TestHost host = new TestHost())
@@ -120,7 +120,7 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
-        public void V4_TheListShowsTheScannersImagesNewestFirstAndADoubleClickReceivesOne()
+        public void TheListShowsTheScannersImagesNewestFirstAndADoubleClickReceivesOne()
         {
             using (DataFolder data = new DataFolder())
             {
@@ -160,7 +160,7 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
-        public void V5_SeveralImagesReachTheHostInOrderAndUncheckedOnesAreDropped()
+        public void SeveralImagesReachTheHostInOrderAndUncheckedOnesAreDropped()
         {
             using (DataFolder data = new DataFolder(acquireType: 2))
             using (TestHost host = new TestHost())
@@ -206,7 +206,7 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
-        public void V6_SettingOpensTheScannerOptionsOnlyWhenConnectedAndReady()
+        public void SettingOpensTheScannerOptionsOnlyWhenConnectedAndReady()
         {
             using (DataFolder data = new DataFolder(plates: false))
             using (TestHost host = new TestHost())
@@ -224,7 +224,7 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
-        public void V7_ExitAsksTheHostToCloseAndStopsTheEngineAndTheSdk()
+        public void ExitAsksTheHostToCloseAndStopsTheEngineAndTheSdk()
         {
             using (DataFolder data = new DataFolder())
             using (TestHost host = new TestHost())
@@ -241,7 +241,7 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
-        public void V8_OneDailyLogFromTheFirstSettingsOnKeepsOnlyTheConfiguredLevels()
+        public void OneDailyLogFromTheFirstSettingsOnKeepsOnlyTheConfiguredLevels()
         {
             using (DataFolder data = new DataFolder(level: 1))
             {
@@ -250,13 +250,13 @@ namespace ValnoTro.Tests
                 using (TestHost host = new TestHost())
                 {
                     Assert.True(host.PumpUntil(() => host.Form != null && host.Form.Visible));
-                    gMain.WriteLog("Test", "V8", "major message", gMain.EMLOG_LEVEL.MAJ);
-                    gMain.WriteLog("Test", "V8", "common message", gMain.EMLOG_LEVEL.COM);
-                    gMain.WriteLog("Test", "V8", new InvalidOperationException("critical failure"));
+                    gMain.WriteLog("Test", "Log", "major message", gMain.EMLOG_LEVEL.MAJ);
+                    gMain.WriteLog("Test", "Log", "common message", gMain.EMLOG_LEVEL.COM);
+                    gMain.WriteLog("Test", "Log", new InvalidOperationException("critical failure"));
 
                     string log = data.Log();
                     Assert.DoesNotContain("NullReferenceException", log);
-                    Assert.Contains("(Test - V8) major message", log);
+                    Assert.Contains("(Test - Log) major message", log);
                     Assert.Contains("InvalidOperationException = critical failure", log);
                     Assert.DoesNotContain("common message", log);
                 }
